@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using MelnoTor.Models;
+
+namespace MelnoTor.Helpers;
+
+/// <summary>
+/// Typed calls to the store's cloud endpoints. Every PrinozoApi here shares App.httpClient.
+/// </summary>
+public class PrinozoCloudService : IPrinozoCloudService
+{
+	private PrinozoApi<List<AppointmentDto>> appointmentListApi;
+	private PrinozoApi<AppointmentDto> appointmentApi;
+	private PrinozoApi<List<ProviderDto>> providerListApi;
+	private PrinozoApi<List<CategoryDto>> catListApi;
+	public string ResultString { get; set; }
+
+	public PrinozoCloudService()
+	{
+		ResultString = string.Empty;
+		// The first PrinozoApi set up the shared client if none exists yet.
+		appointmentApi = new PrinozoApi<AppointmentDto>();
+		appointmentListApi = new PrinozoApi<List<AppointmentDto>>();
+		providerListApi = new PrinozoApi<List<ProviderDto>>();
+		catListApi = new PrinozoApi<List<CategoryDto>>();
+	}
+
+	public async Task<List<CategoryDto>> GetCategoriesAsync()
+	{
+		List<CategoryDto> categories = new List<CategoryDto>();
+		// Failures give an empty list, not null.
+		var result = await catListApi.GetAsync("categories");
+		categories = result;
+		return categories;
+	}
+	public async Task<List<ProviderDto>> GetProvidersAsync()
+	{
+		List<ProviderDto> providers = new List<ProviderDto>();
+		var result = await providerListApi.GetAsync("providers");
+		providers = result;
+		return providers;
+	}
+
+	public async Task<AppointmentDto> GetAppointmentAsync(string ApointmentId)
+	{
+		AppointmentDto appointmentDto = new AppointmentDto();
+		var result = await appointmentApi.GetAsync("appointments/" + ApointmentId);
+		appointmentDto = result;
+		return appointmentDto;
+	}
+
+	public async Task<List<AppointmentDto>> GetAppointmentsAsync(System.DateTime startDate, System.DateTime endDate)
+	{
+		List<AppointmentDto> appointmentsList = new List<AppointmentDto>();
+		// Dates are written with the current culture's default DateTime.ToString format.
+		var result = await appointmentListApi.GetAsync($"appointments?startDate={startDate}&endDate={endDate}");
+		appointmentsList = result;
+		return appointmentsList;
+	}
+
+	/// <summary>
+	/// A null appointment sends nothing and returns the previous ResultString, which all calls
+	/// share.
+	/// </summary>
+	public async Task<string> PostNewAppoimentAsync(AppointmentDto appointmentDto)
+	{
+		try
+		{
+			if(appointmentDto !=null)
+			{
+				// On success this holds the created body. On failure it starts with "::::".
+				ResultString = await appointmentApi.PostAsync("appointments", appointmentDto);
+			}
+		}
+		catch (System.Exception ex)
+		{
+			ResultString = ex.Message; 
+		}
+		return ResultString;
+	}
+
+	public async Task<string> UpdateAppoimentAsync(AppointmentDto appointmentDto)
+	{
+		try
+		{
+			if (appointmentDto != null)
+			{
+				// The PUT targets the collection endpoint, so the appointment's Id travels only in
+				// the body.
+				ResultString = await appointmentApi.PutAsync("appointments", appointmentDto);
+			}
+		}
+		catch (System.Exception ex)
+		{
+			ResultString = ex.Message;
+		}
+		return ResultString;
+	}
+
+	public async Task<string> SendAppointmentRemindersAsync()
+	{
+		try
+		{
+			var api = new PrinozoApi<string>();
+			// Reminders are triggered by a GET carrying smsUser. The reply is read as a JSON
+			// string.
+			ResultString = await api.GetAsync("appointments?smsUser=<SMS_USER>");
+		}
+		catch (System.Exception ex)
+		{
+			ResultString = ex.Message;
+		}
+		return ResultString;
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace MelnoTor.Services
+{
+	public class PushOverService : IPushOverService
+	{
+		public PushOverService() { }
+
+		// push message with pushover
+		public async Task PushMessageAsync(string message, string userKey = null, string api_Token = null)
+		{
+			// A null or empty argument falls back to the built-in token and user key.
+			string api_token = (string.IsNullOrEmpty(api_Token)) ? "<PUSHOVER_API_TOKEN>" : api_Token;
+			var temp_for_code_review = (string.IsNullOrEmpty(userKey)) ? "<PUSHOVER_USER_KEY>" : userKey;
+			// The token, user and message all go in the query string. The POST body is empty.
+			var url = $"https://api.pushover.net/1/messages.json?token={api_token}&user={temp_for_code_review}&message={message}";
+
+			using var client = new HttpClient();
+			await client.PostAsync(url, null);
+		}
+	}
+}
