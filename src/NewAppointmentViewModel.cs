@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using DevExpress.Maui.Editors;
-using static MelnoTor.Models.ImporterConstants;
 using System.Collections.ObjectModel;
 using MelnoTor.Models;
 

@@ -1,4 +1,3 @@
-using DevExpress.Maui.Charts;
 using DevExpress.Maui.Scheduler;
 
 namespace MelnoTor;
