@@ -276,6 +276,7 @@ public class NewAppointmentViewModel : BaseViewModel
         {
             newAppointment.ServiceName += productPicker3.SelectedItem.ToString();
         }
+        newAppointment.Notes = notesMultilineEdit.Text;
         // submit here
 
         try

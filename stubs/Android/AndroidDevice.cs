@@ -45,7 +45,7 @@ public sealed class AndroidDevice
         shell = appShell;
         ((IPageController)shell).SendAppearing();
         CreateCurrentContent();
-        Settle();
+        WaitUntilIdle();
     }
 
     /// <summary>Hands the console to the user until quit or the end of input.</summary>
@@ -88,7 +88,7 @@ public sealed class AndroidDevice
                 default: Output.WriteLine("? commands: menu, tap, type, pick, doubletap, longpress, scroll, back, offline, online, quit"); break;
             }
         }
-        Settle();
+        WaitUntilIdle();
         return true;
     }
 
@@ -113,9 +113,11 @@ public sealed class AndroidDevice
         return result.Task;
     }
 
-    // Lets the app's work finish, creates the shell content that is now current (Android makes its
-    // fragment) and shows the screen when it changed.
-    void Settle()
+    /// <summary>
+    /// Lets the app's work finish, creates the shell content that is now current (Android makes its
+    /// fragment) and shows the screen when it changed.
+    /// </summary>
+    public void WaitUntilIdle()
     {
         do
             ui.RunUntilIdle(() => answer != null);

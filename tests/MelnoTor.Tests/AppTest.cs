@@ -12,7 +12,7 @@ namespace MelnoTor.Tests;
 /// Starts the app as example/ does, on a fresh device whose cloud answers come from FakeCloud
 /// through App.httpClient.
 /// </summary>
-public abstract class AppTest
+public abstract class AppTest : IDisposable
 {
     protected readonly FakeCloud Cloud = new();
     protected readonly PushRecorder Pushes = new();
@@ -40,6 +40,8 @@ public abstract class AppTest
     }
 
     protected Page CurrentPage => Shell.Current.CurrentPage;
+
+    public void Dispose() => File.Delete(StorageFile);
 
     protected Dictionary<string, string> Saved() =>
         JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(StorageFile));
