@@ -7,7 +7,7 @@ namespace MelnoTor.Tests;
 public class PublicCallsTests : AppTest
 {
     [Fact]
-    public void AlertServiceAsksForAConfirmationAndAPhoneNumber()
+    public async Task AlertServiceAsksForAConfirmationAndAPhoneNumber()
     {
         Start();
         var alerts = new AlertService();
@@ -18,8 +18,8 @@ public class PublicCallsTests : AppTest
         Do("5551234");
 
         Assert.Contains("CONFIRM Delete: Sure? [Yes/No]", Screen.ToString());
-        Assert.True(confirmed.Result);
-        Assert.Equal("5551234", phone.Result);
+        Assert.True(await confirmed);
+        Assert.Equal("5551234", await phone);
     }
 
     [Fact]
