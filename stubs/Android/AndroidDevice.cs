@@ -38,8 +38,6 @@ public sealed class AndroidDevice
 
     internal static void Start() => Current = new AndroidDevice();
 
-    public UiThread UiThread => ui;
-
     internal void Show(Shell appShell)
     {
         shell = appShell;
