@@ -118,10 +118,12 @@ public class EditAppointmentViewModel: BaseViewModel
     public Command CancelCmd { get; set; }
     
     /// <summary>
-    /// Adds a new set of editors each time it runs, so the layout grows if the page appears again.
+    /// Replaces the editors with a new set each time it runs, so the layout stays one set if the
+    /// page appears again.
     /// </summary>
     public void OnAppearing()
     {
+        myStackLayout.Children.Clear();
         dateEdit = new() {
             Date = appointment.StartTime,
             LabelText = "Appointment date",
@@ -160,7 +162,7 @@ public class EditAppointmentViewModel: BaseViewModel
         myStackLayout.Children.Add(productTextEdit);
         
         notesMultilineEdit = new()
-            { IsEnabled = false, Text = appointment.Notes, MinLineCount = 2, MaxCharacterCount = 4, TextFontSize = 20 , HeightRequest = 120};
+            { IsEnabled = false, Text = appointment.Notes, MinLineCount = 2, MaxLineCount = 4, TextFontSize = 20 , HeightRequest = 120};
         myStackLayout.Children.Add(notesMultilineEdit);
         
         myButtonStackLayout = new StackLayout
@@ -173,7 +175,8 @@ public class EditAppointmentViewModel: BaseViewModel
     }
 
     /// <summary>
-    /// Returns false on any exception so the caller shows the input-error alert instead of failing.
+    /// Returns false on any exception or unsent update, so the caller shows the input-error alert
+    /// instead of failing.
     /// </summary>
     private async Task<bool> SubmitAppointmentAsync()
     {
@@ -194,8 +197,8 @@ public class EditAppointmentViewModel: BaseViewModel
         
         try
         {
-            var result = await cloudService.UpdateAppoimentAsync(appointment);
-            return true;
+            // A result starting with "::::" means the update failed.
+            return !(await cloudService.UpdateAppoimentAsync(appointment)).StartsWith("::::");
         }
         catch (Exception e)
         {

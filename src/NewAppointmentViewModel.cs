@@ -78,8 +78,8 @@ public class NewAppointmentViewModel : BaseViewModel
             DisplayFormat = "d",
             PlaceholderText = "Please select date"
         };
-        // Every call appends a fresh set of editors to myView, and the properties are pointed at
-        // the newest set.
+        // Every call replaces myView's editors with a fresh set, and the properties point at it.
+        myView.Children.Clear();
         myView.Children.Add(dateEdit);
 
         timeEdit = new TimeEdit
@@ -201,7 +201,7 @@ public class NewAppointmentViewModel : BaseViewModel
         {
             LabelText = "Notes",
             MinLineCount = 2,
-            MaxCharacterCount = 4,
+            MaxLineCount = 4,
             TextFontSize = 20,
             HeightRequest = 120
         };
@@ -281,10 +281,9 @@ public class NewAppointmentViewModel : BaseViewModel
 
         try
         {
-            // Any exception from the cloud call is reported as invalid input. The response value
-            // is not used.
-            _ = await cloudService.PostNewAppoimentAsync(newAppointment);
-            return true;
+            // Any exception from the cloud call, or a result starting with "::::" (not sent or not
+            // created), is reported as invalid input.
+            return !(await cloudService.PostNewAppoimentAsync(newAppointment)).StartsWith("::::");
         }
         catch (Exception)
         {

@@ -15,8 +15,8 @@ using MelnoTor.Services;
 namespace MelnoTor.Helpers
 {
 	/// <summary>
-	/// JSON client over the shared App.httpClient. T needs a public parameterless constructor,
-	/// because most failure paths return GetInstance().
+	/// JSON client over the shared App.httpClient. T needs a public parameterless constructor, or is
+	/// string, because most failure paths return GetInstance().
 	/// </summary>
 	public class PrinozoApi<T> where T : class
 	{
@@ -25,6 +25,7 @@ namespace MelnoTor.Helpers
 
 		private JsonSerializer _serializer;
 		private string responseString;
+		private Task initialization = Task.CompletedTask;
 
 		public string ErrorMessage { get; set; }
 
@@ -32,21 +33,22 @@ namespace MelnoTor.Helpers
 		{
 			_serializer = new JsonSerializer();
 
-			// The client is built only when none exists, so every instance shares one.
+			// The client is built only when none exists, so every instance shares one. Each request
+			// waits for this setup to finish.
 			if (App.httpClient == null)
 			{
-				InitializeBaseAddress();
-				Task.Delay(1000).Wait();
+				initialization = InitializeBaseAddress();
 			}
 		}
 
-		private async void InitializeBaseAddress()
+		private async Task InitializeBaseAddress()
 		{
 			App.StoreSetting.Server = await SecureStorage.GetAsync("HostServer");
 			App.StoreSetting.StoreId = await SecureStorage.GetAsync("StoreId");
 			App.StoreSetting.PosId = await SecureStorage.GetAsync("PosId");
 
-			if (!string.IsNullOrEmpty(App.StoreSetting.Server)
+			if (App.httpClient == null
+				&& !string.IsNullOrEmpty(App.StoreSetting.Server)
 				&& !string.IsNullOrEmpty(App.StoreSetting.StoreId))
 			{
 				App.httpClient =
@@ -66,7 +68,7 @@ namespace MelnoTor.Helpers
 		/// </summary>
 		public T GetInstance()
 		{
-			return Activator.CreateInstance(typeof(T)) as T;
+			return typeof(T) == typeof(string) ? string.Empty as T : Activator.CreateInstance(typeof(T)) as T;
 		}
 
 		/// <summary>
@@ -79,6 +81,7 @@ namespace MelnoTor.Helpers
 			string stringResult = string.Empty;
 			try
 			{
+				await initialization;
 				// When offline, no request is sent. A push notice goes out and an empty instance
 				// is returned.
 				if (Connectivity.NetworkAccess == NetworkAccess.Internet)
@@ -147,6 +150,7 @@ namespace MelnoTor.Helpers
 			HttpContent content = new StringContent(myContent, Encoding.UTF8, "application/json");
 			try
 			{
+				await initialization;
 				if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 				{
 					responseString = string.Empty;
@@ -191,6 +195,7 @@ namespace MelnoTor.Helpers
 			HttpContent content = new StringContent(myContent, Encoding.UTF8, "application/json");
 			try
 			{
+				await initialization;
 				if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 				{
 					responseString = string.Empty;
@@ -226,6 +231,7 @@ namespace MelnoTor.Helpers
 			// Sends no body. Failures return the bare message, with no "::::" prefix.
 			try
 			{
+				await initialization;
 				if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 				{
 					responseString = string.Empty;
@@ -263,6 +269,7 @@ namespace MelnoTor.Helpers
 				string stringResult = string.Empty;
 				try
 				{
+					await initialization;
 					if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 					{
 						stringResult = string.Empty;

@@ -52,8 +52,8 @@ public class PrinozoCloudService : IPrinozoCloudService
 	public async Task<List<AppointmentDto>> GetAppointmentsAsync(System.DateTime startDate, System.DateTime endDate)
 	{
 		List<AppointmentDto> appointmentsList = new List<AppointmentDto>();
-		// Dates are written with the current culture's default DateTime.ToString format.
-		var result = await appointmentListApi.GetAsync($"appointments?startDate={startDate}&endDate={endDate}");
+		// Dates are written in the culture-independent sortable form, e.g. 2026-12-14T00:00:00.
+		var result = await appointmentListApi.GetAsync($"appointments?startDate={startDate:s}&endDate={endDate:s}");
 		appointmentsList = result;
 		return appointmentsList;
 	}

@@ -22,7 +22,7 @@ public class MultilineEdit : EditBase
 {
     public string Text { get; set; }
     public int MinLineCount { get; set; }
-    public int MaxCharacterCount { get; set; }
+    public int MaxLineCount { get; set; }
 }
 
 public class DateEdit : EditBase

@@ -50,8 +50,8 @@ app.MapGet("/{storeId}/api/appointments", (HttpRequest request) =>
             due.ForEach(x => x["Status"] = "Reminded");
             return Results.Json($"{due.Count} appointment reminders sent");
         }
-        var from = DateTime.Parse(request.Query["startDate"], CultureInfo.CurrentCulture);
-        var to = DateTime.Parse(request.Query["endDate"], CultureInfo.CurrentCulture);
+        var from = DateTime.Parse(request.Query["startDate"], CultureInfo.InvariantCulture);
+        var to = DateTime.Parse(request.Query["endDate"], CultureInfo.InvariantCulture);
         return Results.Json(appointments.Where(x => Time(x, "StartTime") >= from && Time(x, "StartTime") <= to).ToList());
     }
 });

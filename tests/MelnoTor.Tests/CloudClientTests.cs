@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Web;
 using MelnoTor.Helpers;
 using MelnoTor.Models;
 using MelnoTor.Services;
@@ -63,22 +64,69 @@ public class CloudClientTests : AppTest
     }
 
     [Fact]
-    public void APushNoticeGoesToPushover()
+    public void ACallRightAfterTheServiceIsBuiltWaitsForTheClientOfTheSavedSettings()
     {
-        var proxy = new TcpListener(IPAddress.Loopback, 0);
-        proxy.Start();
-        var defaultProxy = HttpClient.DefaultProxy;
-        HttpClient.DefaultProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)proxy.LocalEndpoint).Port}");
-        try
+        Start("""{"HostServer":"demo","StoreId":"12"}""");
+        App.httpClient = null;
+        using var proxy = new Proxy();
+
+        Application.Current.Dispatcher.Dispatch(async () => await new PrinozoCloudService().GetProvidersAsync());
+        Device.WaitUntilIdle();
+
+        Assert.Equal("CONNECT demo.storecloud.example:443 HTTP/1.1", proxy.FirstLine());
+    }
+
+    [Fact]
+    public void APushNoticeGoesToPushoverWithItsTextEscaped()
+    {
+        using var proxy = new Proxy();
+        _ = new PushOverService().PushMessageAsync("Nails & Spa #12: 3+ retries");
+
+        Assert.Equal("CONNECT api.pushover.net:443 HTTP/1.1", proxy.FirstLine());
+        Assert.Equal("Nails & Spa #12: 3+ retries", HttpUtility.ParseQueryString(proxy.Destinations[0].Query)["message"]);
+    }
+
+    /// <summary>
+    /// HttpClient's default proxy, on this machine: it notes each request's address and reads the
+    /// first line that reaches it, then refuses all.
+    /// </summary>
+    sealed class Proxy : IWebProxy, IDisposable
+    {
+        readonly TcpListener listener = new(IPAddress.Loopback, 0);
+        readonly IWebProxy defaultProxy = HttpClient.DefaultProxy;
+        readonly Task<string> firstLine;
+        readonly Uri address;
+        public readonly List<Uri> Destinations = new();
+
+        public Proxy()
         {
-            _ = new PushOverService().PushMessageAsync("down");
-            using var connection = proxy.AcceptTcpClient();
-            Assert.Equal("CONNECT api.pushover.net:443 HTTP/1.1", new StreamReader(connection.GetStream()).ReadLine());
+            listener.Start();
+            address = new Uri($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
+            HttpClient.DefaultProxy = this;
+            firstLine = Task.Run(async () =>
+            {
+                using var connection = await listener.AcceptTcpClientAsync();
+                listener.Stop();
+                return await new StreamReader(connection.GetStream()).ReadLineAsync();
+            });
         }
-        finally
+
+        public string FirstLine() => firstLine.Wait(TimeSpan.FromSeconds(10)) ? firstLine.Result : null;
+
+        public Uri GetProxy(Uri destination)
+        {
+            Destinations.Add(destination);
+            return address;
+        }
+
+        public bool IsBypassed(Uri host) => false;
+
+        public ICredentials Credentials { get; set; }
+
+        public void Dispose()
         {
             HttpClient.DefaultProxy = defaultProxy;
-            proxy.Stop();
+            listener.Stop();
         }
     }
 }

@@ -24,7 +24,11 @@ public class EditAppointmentTests : AppTest
         Assert.Equal("GET appointments/1", string.Join(" ", Cloud.Requests[^1].Method, Cloud.Requests[^1].Path));
         Assert.Contains("Edit Client's name: Jane (disabled)", Device.Screen());
 
-        Do("type Appointment time = 14:30", "tap UPDATE");
+        Do("type Appointment time = 14:30", "offline", "tap UPDATE");
+        Assert.Contains("ALERT Invalid data input: Check your appointment request and try again [OK]", Screen.ToString());
+        Assert.IsType<EditAppointmentPage>(CurrentPage);
+
+        Do("online", "tap UPDATE");
 
         var put = FakeCloud.Appointment(Cloud.Requests.Single(x => x.Method == "PUT").Body);
         Assert.Equal((Start10.AddHours(4.5), Start10.AddHours(4.5).AddMinutes(45)), (put.StartTime, put.EndTime));

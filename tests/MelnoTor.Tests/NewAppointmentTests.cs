@@ -22,12 +22,16 @@ public class NewAppointmentTests : AppTest
 
         Do("type Client's phone = 5550000", "type Client's name = Mia", "pick Select technician = Ana|7",
             "pick Select service = .  Gel", "pick Select service (optional) = .  Spa", "pick Service time = 90'",
-            "type Notes = VIP", "tap SUBMIT");
+            "type Notes = Allergic to latex", "offline", "tap SUBMIT");
+        Assert.Contains("ALERT Invalid data input: Check your appointment request and try again [OK]", Screen.ToString());
+        Assert.IsType<NewAppointmentPage>(CurrentPage);
+
+        Do("online", "tap SUBMIT");
 
         var posted = FakeCloud.Appointment(Cloud.Requests.Single(x => x.Method == "POST").Body);
         Assert.Equal(DateTime.Today.AddDays(1).AddHours(10), posted.StartTime);
         Assert.Equal(DateTime.Today.AddDays(1).AddHours(11.5), posted.EndTime);
-        Assert.Equal(("5550000", "Mia", "Ana", 7, ".  Gel .  Spa ", "VIP"),
+        Assert.Equal(("5550000", "Mia", "Ana", 7, ".  Gel .  Spa ", "Allergic to latex"),
             (posted.CustomerPhone, posted.CustomerName, posted.ProviderName, posted.ProviderId, posted.ServiceName, posted.Notes));
         Assert.Contains("ALERT Appointment added:  [OK]", Screen.ToString());
         Assert.IsType<SchedulePage>(CurrentPage);

@@ -20,7 +20,7 @@ public class SchedulerTests : AppTest
         Assert.Equal([3, 8, 4, 10, 0, 5, 6], items.Select(x => x.LabelId));
         Assert.Equal("ANA | Jane\n.  Gel   ", items[0].Subject);
         Assert.Same(Scheduler.myWeekView, Scheduler.myStackLayout.Children.Single());
-        Assert.Contains($"appointments?startDate={DateTime.Today}&endDate={DateTime.Today.AddDays(60)}",
+        Assert.Contains($"appointments?startDate={DateTime.Today:yyyy-MM-dd}T00:00:00&endDate={DateTime.Today.AddDays(60):yyyy-MM-dd}T00:00:00",
             Cloud.Requests.Select(x => Uri.UnescapeDataString(x.Path)));
     }
 
