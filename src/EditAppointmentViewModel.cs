@@ -175,7 +175,7 @@ public class EditAppointmentViewModel: BaseViewModel
     }
 
     /// <summary>
-    /// Returns false on any exception or unsent update, so the caller shows the input-error alert
+    /// Returns false on any exception or failed update, so the caller shows the input-error alert
     /// instead of failing.
     /// </summary>
     private async Task<bool> SubmitAppointmentAsync()
