@@ -5,7 +5,7 @@ namespace MelnoTor;
 /// <summary>
 /// Appointment model with the fields used by the scheduler and the edit page.
 /// </summary>
-public class PrinozoAppointmentment
+public class PrinozoAppointment
 {
     //4 required by Appointment model
     public int Id { get; set; }
