@@ -57,7 +57,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Cancelled";
         try
         {
-            var result = await cloudService.UpdateAppoimentAsync(appointment);
+            var result = await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -71,7 +71,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Completed";
         try
         {
-            var result = await cloudService.UpdateAppoimentAsync(appointment);
+            var result = await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -85,7 +85,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Confirmed";
         try
         {
-            var result = await cloudService.UpdateAppoimentAsync(appointment);
+            var result = await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -198,7 +198,7 @@ public class EditAppointmentViewModel: BaseViewModel
         try
         {
             // A result starting with "::::" means the update failed.
-            return !(await cloudService.UpdateAppoimentAsync(appointment)).StartsWith("::::");
+            return !(await cloudService.UpdateAppointmentAsync(appointment)).StartsWith("::::");
         }
         catch (Exception e)
         {

@@ -283,7 +283,7 @@ public class NewAppointmentViewModel : BaseViewModel
         {
             // Any exception from the cloud call, or a result starting with "::::" (not sent or not
             // created), is reported as invalid input.
-            return !(await cloudService.PostNewAppoimentAsync(newAppointment)).StartsWith("::::");
+            return !(await cloudService.PostNewAppointmentAsync(newAppointment)).StartsWith("::::");
         }
         catch (Exception)
         {

@@ -8,8 +8,8 @@ public interface IPrinozoCloudService
 {
 	Task<List<CategoryDto>> GetCategoriesAsync();
 	Task<List<ProviderDto>> GetProvidersAsync();
-	Task<AppointmentDto> GetAppointmentAsync(string ApointmentId);
+	Task<AppointmentDto> GetAppointmentAsync(string appointmentId);
 	Task<List<AppointmentDto>> GetAppointmentsAsync(System.DateTime startDate, System.DateTime endDate);
-	Task<string> PostNewAppoimentAsync(AppointmentDto appointmentDto);
-	Task<string> UpdateAppoimentAsync(AppointmentDto appointmentDto);
+	Task<string> PostNewAppointmentAsync(AppointmentDto appointmentDto);
+	Task<string> UpdateAppointmentAsync(AppointmentDto appointmentDto);
 }

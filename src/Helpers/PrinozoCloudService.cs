@@ -41,10 +41,10 @@ public class PrinozoCloudService : IPrinozoCloudService
 		return providers;
 	}
 
-	public async Task<AppointmentDto> GetAppointmentAsync(string ApointmentId)
+	public async Task<AppointmentDto> GetAppointmentAsync(string appointmentId)
 	{
 		AppointmentDto appointmentDto = new AppointmentDto();
-		var result = await appointmentApi.GetAsync("appointments/" + ApointmentId);
+		var result = await appointmentApi.GetAsync("appointments/" + appointmentId);
 		appointmentDto = result;
 		return appointmentDto;
 	}
@@ -62,7 +62,7 @@ public class PrinozoCloudService : IPrinozoCloudService
 	/// A null appointment sends nothing and returns the previous ResultString, which all calls
 	/// share.
 	/// </summary>
-	public async Task<string> PostNewAppoimentAsync(AppointmentDto appointmentDto)
+	public async Task<string> PostNewAppointmentAsync(AppointmentDto appointmentDto)
 	{
 		try
 		{
@@ -79,7 +79,7 @@ public class PrinozoCloudService : IPrinozoCloudService
 		return ResultString;
 	}
 
-	public async Task<string> UpdateAppoimentAsync(AppointmentDto appointmentDto)
+	public async Task<string> UpdateAppointmentAsync(AppointmentDto appointmentDto)
 	{
 		try
 		{

@@ -34,10 +34,10 @@ public class CloudClientTests : AppTest
     {
         Start();
         var cloud = DependencyService.Get<IPrinozoCloudService>();
-        Assert.StartsWith("{", Off(() => cloud.PostNewAppoimentAsync(new AppointmentDto())));
+        Assert.StartsWith("{", Off(() => cloud.PostNewAppointmentAsync(new AppointmentDto())));
 
         Cloud.Answer = request => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("taken") };
-        Assert.Equal("::::taken", Off(() => cloud.PostNewAppoimentAsync(new AppointmentDto())));
+        Assert.Equal("::::taken", Off(() => cloud.PostNewAppointmentAsync(new AppointmentDto())));
     }
 
     [Fact]
