@@ -63,8 +63,8 @@ public class NewAppointmentViewModel : BaseViewModel
         // The technician and service lists must be filled before the pickers below are created,
         // because each picker takes its ItemsSource at construction.
         IsBusy = true;
-        GetProvidersAsync();
-        GetCategoriesAsync();
+        GetProviders();
+        GetCategories();
         IsBusy = false;
 
         // calendars 
@@ -211,11 +211,11 @@ public class NewAppointmentViewModel : BaseViewModel
     /// Copies the list held by App into a new collection, so changes here do not touch
     /// App.TechNames.
     /// </summary>
-    void GetProvidersAsync()
+    void GetProviders()
     {
         TechNameList = new ObservableCollection<string>(App.TechNames);
     }
-    void GetCategoriesAsync()
+    void GetCategories()
     {
         ProductNameList = new ObservableCollection<string>(App.ProductNames);
     }

@@ -193,11 +193,11 @@ public class SchedulerViewModel : BaseViewModel
         var providerDtos = await cloudService.GetProvidersAsync();
         if (providerDtos != null)
         {
-            foreach (var itemGroup in providerDtos)
+            foreach (var provider in providerDtos)
             {
-                if (!string.IsNullOrEmpty(itemGroup.Name))
+                if (!string.IsNullOrEmpty(provider.Name))
                 {
-                    App.TechNames.Add($"{itemGroup.Name}|{itemGroup.Id}");
+                    App.TechNames.Add($"{provider.Name}|{provider.Id}");
                 }
             }
         }
@@ -235,15 +235,15 @@ public class SchedulerViewModel : BaseViewModel
 
         viewBase.DataStorage = new SchedulerDataStorage();
 
-        foreach (var x in appointments)
+        foreach (var appointment in appointments)
         {
             AppointmentItem appointmentItem = viewBase.DataStorage.CreateAppointmentItem();
 
-            appointmentItem.Id = x.Id;
-            appointmentItem.Start = x.StartTime;
-            appointmentItem.End = x.EndTime;
-            appointmentItem.Subject = $"{x.ProviderName.ToUpper()} | {x.CustomerName}\n{x.ServiceName}  ";
-            switch (x.Status)
+            appointmentItem.Id = appointment.Id;
+            appointmentItem.Start = appointment.StartTime;
+            appointmentItem.End = appointment.EndTime;
+            appointmentItem.Subject = $"{appointment.ProviderName.ToUpper()} | {appointment.CustomerName}\n{appointment.ServiceName}  ";
+            switch (appointment.Status)
             {
                 case "New":
                     appointmentItem.LabelId = 3;
@@ -268,7 +268,7 @@ public class SchedulerViewModel : BaseViewModel
                     break;
             }
 
-            appointmentItem.Location = x.ProviderId.ToString();
+            appointmentItem.Location = appointment.ProviderId.ToString();
 
             viewBase.DataStorage.AppointmentItems.Add(appointmentItem);
         }

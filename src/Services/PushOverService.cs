@@ -13,10 +13,10 @@ namespace MelnoTor.Services
 		{
 			// A null or empty argument falls back to the built-in token and user key.
 			string api_token = (string.IsNullOrEmpty(api_Token)) ? "<PUSHOVER_API_TOKEN>" : api_Token;
-			var temp_for_code_review = (string.IsNullOrEmpty(userKey)) ? "<PUSHOVER_USER_KEY>" : userKey;
+			var user_key = (string.IsNullOrEmpty(userKey)) ? "<PUSHOVER_USER_KEY>" : userKey;
 			// The token, user and message all go in the query string, the message escaped. The POST
 			// body is empty.
-			var url = $"https://api.pushover.net/1/messages.json?token={api_token}&user={temp_for_code_review}&message={Uri.EscapeDataString(message)}";
+			var url = $"https://api.pushover.net/1/messages.json?token={api_token}&user={user_key}&message={Uri.EscapeDataString(message)}";
 
 			using var client = new HttpClient();
 			await client.PostAsync(url, null);
