@@ -57,7 +57,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Cancelled";
         try
         {
-            var result = await cloudService.UpdateAppointmentAsync(appointment);
+            await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -71,7 +71,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Completed";
         try
         {
-            var result = await cloudService.UpdateAppointmentAsync(appointment);
+            await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -85,7 +85,7 @@ public class EditAppointmentViewModel: BaseViewModel
         appointment.Status = "Confirmed";
         try
         {
-            var result = await cloudService.UpdateAppointmentAsync(appointment);
+            await cloudService.UpdateAppointmentAsync(appointment);
             await navigationService.GoBackAsync();
         }
         catch (Exception e)
@@ -184,7 +184,7 @@ public class EditAppointmentViewModel: BaseViewModel
         if (dateEdit.Date is DateTime newDate)
         {
             // Takes the picked date first; the time step below then replaces its time of day.
-            appointment.StartTime = (DateTime)newDate;
+            appointment.StartTime = newDate;
         }
         if (timeEdit.Time is DateTime newTime)
         {

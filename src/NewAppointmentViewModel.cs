@@ -244,11 +244,11 @@ public class NewAppointmentViewModel : BaseViewModel
 
         // start and end time are those from beginning
         // duration is always filled; but we will use this as safety
-        newAppointment.StartTime = (DateTime)(dateEdit.Date.Value.Date + timeEdit.Time.Value.TimeOfDay);
+        newAppointment.StartTime = dateEdit.Date.Value.Date + timeEdit.Time.Value.TimeOfDay;
 		// An apostrophe-marked minute value, such as "30'", becomes "30", i.e. 30 minutes. If
 		// parsing fails, durationMins is 0 and EndTime equals StartTime.
 		Int32.TryParse(durationPicker.SelectedItem.ToString().Replace("'",""),out Int32 durationMins);
-        newAppointment.EndTime = (DateTime)(newAppointment.StartTime).AddMinutes(durationMins);
+        newAppointment.EndTime = newAppointment.StartTime.AddMinutes(durationMins);
 
         // customer phone, name
 
@@ -256,7 +256,7 @@ public class NewAppointmentViewModel : BaseViewModel
         newAppointment.CustomerName = nameTextEdit.Text;
 
         // technician name and ID
-        var pickerContent = providerPicker.SelectedItem.ToString().Split('|').ToArray();
+        var pickerContent = providerPicker.SelectedItem.ToString().Split('|');
         newAppointment.ProviderName = pickerContent[0];
         if (pickerContent.Length > 1)
         {

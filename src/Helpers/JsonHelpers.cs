@@ -19,9 +19,8 @@ namespace MelnoTor.Helpers
 		/// </summary>
 		public string JsonSerializer(T CSharpObject)
 		{
-			string res = JsonConvert.SerializeObject(CSharpObject, Formatting.Indented,
+			return JsonConvert.SerializeObject(CSharpObject, Formatting.Indented,
 						new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, DateTimeZoneHandling = DateTimeZoneHandling.Utc });
-			return res;
 		}
 
 		/// <summary>
@@ -31,8 +30,7 @@ namespace MelnoTor.Helpers
 		{
 			try
 			{
-				var obj = JsonConvert.DeserializeObject<T>(jsonString);
-				return obj;
+				return JsonConvert.DeserializeObject<T>(jsonString);
 			}
 			catch (Exception)
 			{

@@ -78,7 +78,6 @@ namespace MelnoTor.Helpers
 		/// <returns></returns>
 		public async Task<T> GetAsync(string endpoint)
 		{
-			string stringResult = string.Empty;
 			try
 			{
 				await initialization;
@@ -127,10 +126,9 @@ namespace MelnoTor.Helpers
 					return GetInstance();
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Any exception, including malformed JSON, also ends in an empty instance.
-				var message = ex.Message;
 				return GetInstance();
 			}
 		}
@@ -296,9 +294,8 @@ namespace MelnoTor.Helpers
 						return GetInstance();
 					}
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					var message = ex.Message;
 					return GetInstance();
 				}
 			});

@@ -27,35 +27,23 @@ public class PrinozoCloudService : IPrinozoCloudService
 
 	public async Task<List<CategoryDto>> GetCategoriesAsync()
 	{
-		List<CategoryDto> categories = new List<CategoryDto>();
 		// Failures give an empty list, not null.
-		var result = await catListApi.GetAsync("categories");
-		categories = result;
-		return categories;
+		return await catListApi.GetAsync("categories");
 	}
 	public async Task<List<ProviderDto>> GetProvidersAsync()
 	{
-		List<ProviderDto> providers = new List<ProviderDto>();
-		var result = await providerListApi.GetAsync("providers");
-		providers = result;
-		return providers;
+		return await providerListApi.GetAsync("providers");
 	}
 
 	public async Task<AppointmentDto> GetAppointmentAsync(string appointmentId)
 	{
-		AppointmentDto appointmentDto = new AppointmentDto();
-		var result = await appointmentApi.GetAsync("appointments/" + appointmentId);
-		appointmentDto = result;
-		return appointmentDto;
+		return await appointmentApi.GetAsync("appointments/" + appointmentId);
 	}
 
 	public async Task<List<AppointmentDto>> GetAppointmentsAsync(System.DateTime startDate, System.DateTime endDate)
 	{
-		List<AppointmentDto> appointmentsList = new List<AppointmentDto>();
 		// Dates are written in the culture-independent sortable form, e.g. 2026-12-14T00:00:00.
-		var result = await appointmentListApi.GetAsync($"appointments?startDate={startDate:s}&endDate={endDate:s}");
-		appointmentsList = result;
-		return appointmentsList;
+		return await appointmentListApi.GetAsync($"appointments?startDate={startDate:s}&endDate={endDate:s}");
 	}
 
 	/// <summary>

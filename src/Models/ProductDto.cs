@@ -29,7 +29,7 @@ public class ProductDto
 		{
 			if (QOH != decimal.Zero)
 			{
-				return $"Available Qty: {QOH.ToString()}";
+				return $"Available Qty: {QOH}";
 			}
 			else
 			{

@@ -30,7 +30,7 @@ namespace MelnoTor.Services
 			string cancel = "Cancel")
 		{
 			// Show Dialog with prompt for text
-			string action = await Application.Current.MainPage.DisplayPromptAsync(
+			return await Application.Current.MainPage.DisplayPromptAsync(
 				title,
 				message,
 				accept: accept,
@@ -39,8 +39,6 @@ namespace MelnoTor.Services
 				maxLength: 10,
 				keyboard: Keyboard.Telephone,
 				initialValue: "");
-
-			return action;
 		}
 
 		/// <summary>
